@@ -355,6 +355,7 @@ namespace PritaRo
         bool bFound = false;
 
         bw.WorkerReportsProgress = true;
+        bw.WorkerSupportsCancellation = true;
 
         bw.DoWork += new DoWorkEventHandler(
         delegate (object o, DoWorkEventArgs args)
