@@ -65,8 +65,8 @@ namespace PritaRo
                 numsecs = intervalo * numMuestras;
                 RaisePropertyChangedEvent("Intervalo");
                 horaFin = horaIni.AddSeconds(numsecs);
-                // "hh" is the 12-hour clock with no AM/PM marker, so 13:05:00 shows as 01:05:00.
-                HoraFinStr = horaFin.ToString("hh:mm:ss");
+                // "HH" is the 24-hour clock, so 13:05:00 is neither shown nor sent as 01:05:00.
+                HoraFinStr = horaFin.ToString("HH:mm:ss");
             }
         }
 
@@ -80,7 +80,7 @@ namespace PritaRo
                 numsecs = intervalo * numMuestras;
                 RaisePropertyChangedEvent("NumMuestras");
                 horaFin = horaIni.AddSeconds(numsecs);
-                HoraFinStr = horaFin.ToString("hh:mm:ss");
+                HoraFinStr = horaFin.ToString("HH:mm:ss");
             }
         }
 
@@ -138,9 +138,9 @@ namespace PritaRo
             if (!bIni)
             {
                 horaIni = DateTime.Now;
-                HoraIniStr = horaIni.ToString("hh:mm:ss");
+                HoraIniStr = horaIni.ToString("HH:mm:ss");
                 horaFin = horaIni.AddSeconds(numsecs);
-                HoraFinStr = horaFin.ToString("hh:mm:ss");
+                HoraFinStr = horaFin.ToString("HH:mm:ss");
             }
             else if (!bFin)
             {
@@ -200,7 +200,7 @@ namespace PritaRo
                     window.ProgressBar.Maximum = Math.Max(1,numsecs);
                     bIni = true;
                     horaIni = DateTime.Now;
-                    HoraIniStr = horaIni.ToString("hh:mm:ss");
+                    HoraIniStr = horaIni.ToString("HH:mm:ss");
                     bFin = false;
                     bRun = true;
 
