@@ -155,6 +155,8 @@ namespace PritaRo
                     bIni = false;
                     bFin = true;
                     bRun = false;
+                    // The end of a run comes with no input, so start is enabled again here.
+                    CommandManager.InvalidateRequerySuggested();
                 }
             }
         }
@@ -593,7 +595,15 @@ namespace PritaRo
 
     public class DelegateCommand : ICommand
     {
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// Tied to WPF's requery, so bound buttons follow CanExecute after each input, e.g. start
+        /// is disabled while a run is timed.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         private readonly Predicate<object> _canExecute;
         private readonly Action<object> _execute;
@@ -621,15 +631,11 @@ namespace PritaRo
         }
 
         /// <summary>
-        /// Never called by DataContext, so bound buttons re-query CanExecute only when WPF decides
-        /// to on its own.
+        /// Asks WPF to re-query every command at once, for a change that no input brings.
         /// </summary>
         public void RaiseCanExecuteChanged()
         {
-            if (CanExecuteChanged != null)
-            {
-                CanExecuteChanged(this, EventArgs.Empty);
-            }
+            CommandManager.InvalidateRequerySuggested();
         }
     }
 }
