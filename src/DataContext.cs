@@ -434,9 +434,10 @@ namespace PritaRo
                 return 0;
             try
             {
-                s = s.Trim();
+                // Padded to eight characters, so a one-digit or missing field reads as a space
+                // instead of an index before the start; an empty string still returns 0.
+                s = s.Trim().PadLeft(8);
                 int sec = 0, min = 0, hor = 0;
-                // A string shorter than two characters throws here and ends up returning 0.
                 char c = s[s.Length - 2];
                 if (c >= '0' && c <= '9') sec = int.Parse(s.Substring(s.Length - 2, 2));
                 else sec = int.Parse(s.Substring(s.Length - 1, 1));
