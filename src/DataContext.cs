@@ -239,6 +239,9 @@ namespace PritaRo
                         }
                         catch { }
                     }
+                    // Nothing was started, so no run is timed and start stays enabled.
+                    bIni = false;
+                    bRun = false;
                     Msg = e.Message;
                 }
             }
