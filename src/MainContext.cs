@@ -412,7 +412,8 @@ namespace PritaRo
         bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(
         delegate (object o, RunWorkerCompletedEventArgs args)
         {
-          Msg = "";
+          // A port that could not be opened ends the worker with an error, shown here.
+          Msg = (args.Error != null) ? args.Error.Message : "";
           if(bFound)
           {
             // i is 1-based while Direccion is the 0-based ComboBox index: a hit at i = 5 selects
