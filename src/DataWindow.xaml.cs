@@ -30,9 +30,11 @@ namespace PritaRo
             SetGlowVisibility(ProgressBar, System.Windows.Visibility.Hidden);
         }
 
-        // Find the visual element by using the specified name and set its visibility.
+        // Find the visual element by using the specified name and set its visibility; the
+        // template is applied first, as the constructor calls this before the window is shown.
         void SetGlowVisibility(ProgressBar progressBar, Visibility visibility)
         {
+            progressBar.ApplyTemplate();
             FrameworkElement element = progressBar.Template.FindName(
                 "PART_GlowRect", progressBar) as FrameworkElement;
             if(element != null)
