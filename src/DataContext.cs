@@ -366,6 +366,7 @@ namespace PritaRo
                             // e.g. start 10:00:00, interval 30 s, index 4 gives 10:02:00. Its
                             // value is the raw reading times both scale factors.
                             data.addDato(addr2, time.AddSeconds(addr2*r2), dato, dato*data.factor*factor);
+                            window.ProgressBar.Value = data.Data.Count;
                         }
                         else
                         {
