@@ -121,7 +121,8 @@ namespace PritaRo
             window = mWin;
             this.direccion = direccion;
             this.sp = sp;
-            // In step with the default inputs, so the end time shown is right before either is edited.
+            // In step with the default inputs, so the end time shown is right before either is
+            // edited.
             numsecs = intervalo * numMuestras;
             PortSetupStr = GlobalContext.PortName + ":" + GlobalContext.Baud;
             CreateIniciarCommand();
