@@ -22,12 +22,11 @@ namespace PritaRo
                 GlobalContext.Baud = config.Baud;
                 GlobalContext.Idioma = config.Idioma;
             }
-            catch (Exception e)
+            catch
             {
-                String s = e.Message;
                 GlobalContext.PortName = "COM1";
                 GlobalContext.Baud = 19200;
-                GlobalContext.Idioma = System.Globalization.CultureInfo.InstalledUICulture.Name;
+                GlobalContext.Idioma = CultureInfo.InstalledUICulture.Name;
             }
 
             // Must run after Idioma is set in either branch; an unknown culture name throws here,
