@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO.Ports;
-using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
@@ -150,7 +149,7 @@ namespace PritaRo
                 DateTime now = DateTime.Now;
                 double span = (now - horaIni).TotalSeconds;
                 // Clamped so the bar stops at the run length even if a tick arrives late.
-                window.ProgressBar.Value = Math.Min(span, (double)numsecs);
+                window.ProgressBar.Value = Math.Min(span, numsecs);
                 // Marks the run finished from elapsed time alone; nothing is read from the logger
                 // at this point.
                 if (span >= numsecs)
@@ -220,12 +219,10 @@ namespace PritaRo
                     //Enviamos Instrucciones
                     String s = "#" + (char)('0' + addr) + "DLC" + intervalo.ToString("0000") + numMuestras.ToString("00000") + HoraIniStr + '\r';
                     sp.Write(s);
-                    String s2 = "";
                     // ReadLine blocks until a line arrives or the port's read timeout fires; that
                     // exception is caught below and the port is closed.
                     if (addr != 0) sp.ReadLine();       // la primera linea es un echo y la descartamos
 
-                    Msg = s2;
                     try
                     {
                         if (bCierre && sp != null && sp.IsOpen) sp.Close();
@@ -308,7 +305,6 @@ namespace PritaRo
                     s2 = sp.ReadLine();
                     if (s2 != null && s2.Length >= 2) Datos.c2 = s2.Substring(2, s2.Length - 2);
                     int posR=s2.LastIndexOf('R');
-                    int div=0;
                     // The number of digits after the decimal point in the RANGE field sets a
                     // power-of-ten scale, e.g. "RANGE: 12.34 V" has 2 decimals, giving a factor of
                     // 0.01.
@@ -316,13 +312,13 @@ namespace PritaRo
                     String nums = s2.Substring(ind + "RANGE:".Length).Trim();
                     int point = nums.IndexOf(".");
                     int pos = nums.IndexOf(" ");
-                    div = pos - point - 1;
+                    int div = pos - point - 1;
                     double factor = 1.0;
                     for(int i=0;i<div;i++) 
                         factor *= 0.1;
                     // The digit after the last 'R' on the line becomes a second multiplier; with
                     // no 'R' it is 0, so every scaled value comes out 0.
-                    Datos.factor = (posR >= 0) ? s2.Substring(posR + 1, 1).ElementAt(0) - '0' : 0;
+                    Datos.factor = (posR >= 0) ? s2.Substring(posR + 1, 1)[0] - '0' : 0;
 
                     //leer primera linea de pag 3 Starttime
                     s2 = sp.ReadLine();
@@ -340,7 +336,7 @@ namespace PritaRo
 
                     // The start time is held as an offset from DateTime's default value, so only
                     // the time of day is meaningful, not the date.
-                    DateTime time = default(DateTime); time = time.AddSeconds(r1);
+                    DateTime time = default(DateTime).AddSeconds(r1);
 
                     // Any bytes left after the header lines are dropped before the binary transfer
                     // starts.
