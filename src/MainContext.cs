@@ -20,7 +20,7 @@ namespace PritaRo
     private bool bLeer = false;
     private bool bScan = false;
     private bool bScanStop = false;
-    private int lecturColorContador = 0;
+    private int lecturaColorContador = 0;
     private BackgroundWorker bw = null;
     private DispatcherTimer timer = null;
     private MainWindow window;
@@ -139,10 +139,10 @@ namespace PritaRo
 
           // Colour toggles every second tick, so with the 1 s interval the reading flips between
           // dark blue and dark green every 2 s as a sign of life.
-          lecturColorContador++;
-          if (lecturColorContador >= 2)
+          lecturaColorContador++;
+          if (lecturaColorContador >= 2)
           {
-            lecturColorContador = 0;
+            lecturaColorContador = 0;
 
             if (window.txtLectura.Foreground.Equals(Brushes.DarkBlue))
             {
@@ -362,7 +362,7 @@ namespace PritaRo
         {
           BackgroundWorker b = o as BackgroundWorker;
           
-          using (SerialPort sp1 = new SerialPort((GlobalContext.PortName), GlobalContext.Baud))
+          using (SerialPort sp1 = new SerialPort(GlobalContext.PortName, GlobalContext.Baud))
           {
             sp1.NewLine = "\r";
             sp1.ReadTimeout = 1000;
